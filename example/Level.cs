@@ -107,8 +107,8 @@ namespace Example
 
             roomA = Room("5x5", "##t##", ".....", ".....", "w...w", "secse");
             roomB = Room("5x5", "t###t", ".....", "..w..", ".....", "cesec");
-            bigRoom = Room("10x10", "###tt#t###", "..........", "..........", "w........w", "#e#....#e#",
-                "..........", "..........", "w........w", "..........", "s#eccsce#s");
+            bigRoom = Room("10x10", "###tt#t###", "..........", "..#....#..", "w........w", "#e#....#e#",
+                "..........", "..........", "w.#....#.w", "..........", "s#eccsce#s");
             dirtChunk = Chunk(normalBlock);
             wallChunk = Chunk(wall);
         }

@@ -286,50 +286,56 @@ namespace UnityEngine
             Triggers(colliders, owners, boxes);
         }
 
+        /// <summary>Pushes body out of the solids it overlaps, the deepest overlap first.</summary>
         static void PushOut(Rigidbody2D body, List<Collider2D> colliders, Rigidbody2D[] owners, Box[] boxes)
         {
-            for (int i = 0; i < colliders.Count; i++)
+            for (int round = 0; round < 8; round++)
             {
-                if (colliders[i].isTrigger || owners[i] != body)
+                int mine = -1, other = -1;
+                float deepest = 0;
+                for (int i = 0; i < colliders.Count; i++)
                 {
-                    continue;
+                    for (int j = 0; j < colliders.Count && owners[i] == body && !colliders[i].isTrigger; j++)
+                    {
+                        Vector2 overlap = boxes[i].Overlap(boxes[j]);
+                        if (owners[j] != body && !colliders[j].isTrigger && overlap.x > 0 && overlap.y > 0
+                            && overlap.x * overlap.y > deepest && !Ignored(colliders[i], colliders[j]))
+                        {
+                            deepest = overlap.x * overlap.y;
+                            mine = i;
+                            other = j;
+                        }
+                    }
                 }
-                for (int j = 0; j < colliders.Count; j++)
+                if (mine < 0)
                 {
-                    if (colliders[j].isTrigger || owners[j] == body || Ignored(colliders[i], colliders[j]))
+                    return;
+                }
+                Box a = boxes[mine], b = boxes[other];
+                Vector2 depth = a.Overlap(b);
+                if (depth.x < depth.y)
+                {
+                    float side = a.center.x < b.center.x ? -1 : 1;
+                    body.transform.position += new Vector3(side * depth.x, 0, 0);
+                    if (body.velocity.x * side < 0)
                     {
-                        continue;
+                        body.velocity = new Vector2(0, body.velocity.y);
                     }
-                    Box a = boxes[i], b = boxes[j];
-                    Vector2 overlap = a.Overlap(b);
-                    if (overlap.x <= 0 || overlap.y <= 0)
+                }
+                else
+                {
+                    float side = a.center.y < b.center.y ? -1 : 1;
+                    body.transform.position += new Vector3(0, side * depth.y, 0);
+                    if (body.velocity.y * side < 0)
                     {
-                        continue;
+                        body.velocity = new Vector2(body.velocity.x, 0);
                     }
-                    if (overlap.x < overlap.y)
+                }
+                for (int k = 0; k < colliders.Count; k++)
+                {
+                    if (owners[k] == body)
                     {
-                        float side = a.center.x < b.center.x ? -1 : 1;
-                        body.transform.position += new Vector3(side * overlap.x, 0, 0);
-                        if (body.velocity.x * side < 0)
-                        {
-                            body.velocity = new Vector2(0, body.velocity.y);
-                        }
-                    }
-                    else
-                    {
-                        float side = a.center.y < b.center.y ? -1 : 1;
-                        body.transform.position += new Vector3(0, side * overlap.y, 0);
-                        if (body.velocity.y * side < 0)
-                        {
-                            body.velocity = new Vector2(body.velocity.x, 0);
-                        }
-                    }
-                    for (int k = 0; k < colliders.Count; k++)
-                    {
-                        if (owners[k] == body)
-                        {
-                            boxes[k] = colliders[k].WorldBox();
-                        }
+                        boxes[k] = colliders[k].WorldBox();
                     }
                 }
             }
