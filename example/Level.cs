@@ -44,6 +44,13 @@ namespace Example
             dummy.bottom = Put(bottomCrusher, -6.5f, 2);
             dummy.top = Put(topCrusher, -6.5f, 6);
 
+            Camera();
+            new GameObject("DebugControls").AddComponent<DebugControls>().frameRate = 60;
+        }
+
+        /// <summary>The camera that follows the player.</summary>
+        public static CameraFollow Camera()
+        {
             GameObject cam = new GameObject("Main Camera");
             cam.transform.position = new Vector3(0, 0, -10);
             CameraFollow follow = cam.AddComponent<CameraFollow>();
@@ -53,8 +60,7 @@ namespace Example
             follow.maxLoc = new Vector2(10, 0);
             follow.lookDownDist = 3;
             follow.overView = new Vector3(0, -12, -20);
-
-            new GameObject("DebugControls").AddComponent<DebugControls>().frameRate = 60;
+            return follow;
         }
 
         /// <summary>A live copy of prefab at (x, y).</summary>
@@ -250,7 +256,7 @@ namespace Example
             c.stunSlowMod = 1.1f;
             c.wallSlideSpeed = -2;
             c.fullCoyote = 0.1f;
-            c.jumpForce = 9;
+            c.jumpForce = 7;
             c.wallJumpForce = 6;
             c._wallJumpCooler = 0.3f;
             c._leftWallCooler = 0.15f;

@@ -709,7 +709,6 @@ namespace Assets
                 coyote = 0;
             }
             grounded = false;
-            shortJump = false;
             Vector2 loc = new Vector2(transform.position.x, transform.position.y - colSize / 2);
             Vector2 size = new Vector2(colSize, colDepth);
             // A zero-distance cast acts as an overlap test of a thin box at the feet.
@@ -720,6 +719,7 @@ namespace Assets
                 if (hitObj.tag == "TopCrusher" || hitObj.tag == "BottomCrusher" || hitObj.tag == "Wall" || hitObj.tag == "Level" || hitObj.tag == "Webbed" || hitObj.tag == "Trap" || hitObj.tag == "WebbedTrap")
                 {
                     grounded = true;
+                    shortJump = false;
                     coyote = fullCoyote;
                     DirtBlockScript script;
                     // Standing on a cracked dirt block starts its break, once, since breaking is

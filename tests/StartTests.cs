@@ -70,7 +70,8 @@ namespace Tests
             Assert.Contains(blocks, b => b.TryGetComponent(out DirtBlockScript d) && d.cracked);
             GameObject[] grubs = Engine.Live().Where(o => o.CompareTag("Enemy")).ToArray();
             Assert.NotEmpty(grubs);
-            Assert.All(grubs, g => Assert.Contains(blocks, b => b.CompareTag("Level") && Math.Abs(b.transform.position.x - g.transform.position.x) < 0.1f));
+            Assert.All(grubs, g => Assert.Contains(blocks, b => b.name == "NormalBlock" && Math.Abs(b.transform.position.x - g.transform.position.x) < 0.1f
+                && g.transform.position.y - b.transform.position.y is > 0 and < 1.2f));
             CrushParent[] crushers = room.transform.GetComponentsInChildren<CrushParent>();
             Assert.Equal(trapChance > 0, blocks.Any(b => b.CompareTag("Trap")));
             Assert.Equal(trapChance > 0, crushers.Length > 0);
