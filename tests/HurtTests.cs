@@ -201,10 +201,18 @@ namespace Tests
         public void SpikesHurtAFallingGrubOncePerCooldown()
         {
             Put(Level.spikes, 0, 1);
-            AIMain grub = Grub(0, 4);
-            Run("60");
-            Assert.True(grub.GetComponent<AIBasicMove>().stunned);
+            AIMain grub = Grub(0, 2.6f);
+            for (int i = 0; i < 60 && !grub.GetComponent<AIBasicMove>().stunned; i++)
+            {
+                Run("1");
+            }
+            grub.transform.position = new Vector3(0, 2.6f, 0);
+            Run("20");
             Assert.False(grub.dead);
+            Run("50");
+            grub.transform.position = new Vector3(0, 2.6f, 0);
+            Run("40");
+            Assert.True(grub.dead);
         }
 
         [Fact]

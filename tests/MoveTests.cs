@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A floor of walls at y 0, a wall column at x 3 and a ceiling at y 3 over x -8 to -4.</summary>
+    /// <summary>A floor of walls at y 0 from x -10 to 10, wall columns at x -11 and 3 and a ceiling at y 3 over x -8 to -4.</summary>
     public class MoveTests : Scene
     {
         readonly GameObject hero;
@@ -19,6 +19,7 @@ namespace Tests
             for (int y = 1; y <= 8; y++)
             {
                 Put(Level.wall, 3, y);
+                Put(Level.wall, -11, y);
             }
             Row(Level.wall, -8, -4, 3);
             hero = Put(Level.player, 0, 0.9f);
@@ -29,11 +30,11 @@ namespace Tests
 
         float Y => hero.transform.position.y;
 
-        /// <summary>Jumps from the floor into the wall column and slides down it.</summary>
-        void SlideOnTheWall()
+        /// <summary>Jumps from the floor into the wall column on the right, or on the left, and slides down it.</summary>
+        void SlideOnTheWall(int side = 1)
         {
             Run("1 Jump");
-            Run("50 Jump Horizontal=1");
+            Run("50 Jump Horizontal=" + side);
         }
 
         [Fact]
@@ -97,6 +98,18 @@ namespace Tests
             Run("2 Horizontal=1 Jump");
             Assert.True(body.velocity.x < -5);
             Assert.True(body.velocity.y > 6);
+
+            hero.transform.position = new Vector3(-9, 0.9f, 0);
+            Run("80");
+            SlideOnTheWall(-1);
+            Run("3");
+            Run("2 Jump");
+            Assert.True(body.velocity.x > 3);
+            Assert.True(body.velocity.y > 6);
+            SlideOnTheWall(-1);
+            Run("10");
+            Run("2 Jump");
+            Assert.True(body.velocity.y < 0);
         }
 
         [Fact]

@@ -70,21 +70,28 @@ namespace Tests
         }
 
         [Fact]
-        public void FallingOntoAWebSlowsThenSnapsOntoItAndJumpOrDownLeaves()
+        public void FallingOntoAWebSlowsThenSnapsOntoItEndingAChargeAndJumpLeaves()
         {
             Run("1 Fire2");
             hero.transform.position = new Vector3(-1.5f, 3, 0);
             Run("1 Vertical=-1");
+            Run("1 Fire3");
             float falling = 0;
             while (hero.transform.position.y > 1.5f)
             {
                 falling = body.velocity.y;
-                Run("1");
+                Run("1 Fire3");
             }
             Assert.Equal((falling + Physics2D.gravity * Time.deltaTime) / 2, body.velocity.y, 3);
-            Run("1");
+            Animator club = hero.GetComponentInChildren<Animator>();
+            Assert.True(club.GetBool("Charge"));
+            Run("1 Fire3");
             Assert.Equal(1, hero.transform.position.y, 3);
             Assert.Equal(Vector2.zero, body.velocity);
+            Run("1");
+            Assert.False(club.GetBool("Charge"));
+            Run("10");
+            Assert.Equal("Down", hero.GetComponentInChildren<ClubAnimScript>().attack);
             Run("1 Jump");
             Run("5 Jump");
             Assert.True(hero.transform.position.y > 1.5f);

@@ -36,10 +36,19 @@ namespace UnityEngine
         public Vector2 center;
         public Vector2 half;
 
+        /// <summary>Boxes that overlap by no more than this only touch: it absorbs rounding errors.</summary>
+        public const float skin = 1e-4f;
+
         /// <summary>How far the boxes overlap on each axis; negative is the gap between them.</summary>
         public Vector2 Overlap(Box other) => new Vector2(
             half.x + other.half.x - Math.Abs(center.x - other.center.x),
             half.y + other.half.y - Math.Abs(center.y - other.center.y));
+
+        public bool Overlaps(Box other)
+        {
+            Vector2 overlap = Overlap(other);
+            return overlap.x > skin && overlap.y > skin;
+        }
     }
 
     public abstract class Collider2D : Behaviour
@@ -200,8 +209,7 @@ namespace UnityEngine
             List<RaycastHit2D> hits = new List<RaycastHit2D>();
             foreach (Collider2D col in Colliders())
             {
-                Vector2 overlap = query.Overlap(col.WorldBox());
-                if ((layerMask & (1 << col.gameObject.layer)) != 0 && overlap.x > 0 && overlap.y > 0)
+                if ((layerMask & (1 << col.gameObject.layer)) != 0 && query.Overlaps(col.WorldBox()))
                 {
                     hits.Add(new RaycastHit2D { collider = col, point = origin });
                 }
@@ -298,7 +306,7 @@ namespace UnityEngine
                     for (int j = 0; j < colliders.Count && owners[i] == body && !colliders[i].isTrigger; j++)
                     {
                         Vector2 overlap = boxes[i].Overlap(boxes[j]);
-                        if (owners[j] != body && !colliders[j].isTrigger && overlap.x > 0 && overlap.y > 0
+                        if (owners[j] != body && !colliders[j].isTrigger && boxes[i].Overlaps(boxes[j])
                             && overlap.x * overlap.y > deepest && !Ignored(colliders[i], colliders[j]))
                         {
                             deepest = overlap.x * overlap.y;
@@ -360,8 +368,7 @@ namespace UnityEngine
                     Collider2D b = colliders[j];
                     if ((a.isTrigger || b.isTrigger) && owners[j] != owners[i] && !Ignored(a, b))
                     {
-                        Vector2 overlap = boxes[i].Overlap(boxes[j]);
-                        if (overlap.x > 0 && overlap.y > 0)
+                        if (boxes[i].Overlaps(boxes[j]))
                         {
                             now.Add(a.id < b.id ? (a, b) : (b, a));
                         }
