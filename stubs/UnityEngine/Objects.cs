@@ -76,7 +76,6 @@ namespace UnityEngine
         {
             T component = new T { gameObject = this };
             components.Add(component);
-            Transform.version++;
             Engine.changes++;
             if (component is Collider2D col)
             {
@@ -217,7 +216,7 @@ namespace UnityEngine
     /// <summary>Position and scale with a parent; there is no rotation.</summary>
     public class Transform : Component
     {
-        /// <summary>Bumped by every change of a position, scale, parent or component, so cached world values know they are old.</summary>
+        /// <summary>Bumped by every change of a position, scale or parent, so cached world values know they are old.</summary>
         internal static int version;
 
         Transform parentTransform;

@@ -77,10 +77,10 @@ namespace UnityEngine
         {
             get
             {
-                if (seen != Transform.version)
+                if (seen != Engine.changes)
                 {
                     body = GetComponentInParent<Rigidbody2D>();
-                    seen = Transform.version;
+                    seen = Engine.changes;
                 }
                 return body;
             }
@@ -142,7 +142,7 @@ namespace UnityEngine
             {
                 foreach (Collider2D other in solids)
                 {
-                    if (other.attachedRigidbody == this || filter.useLayerMask && (filter.layerMask & (1 << other.gameObject.layer)) == 0 || Physics2D.Ignored(mine, other))
+                    if (other.attachedRigidbody == this || filter.useLayerMask && !Physics2D.InMask(filter.layerMask, other) || Physics2D.Ignored(mine, other))
                     {
                         continue;
                     }
@@ -173,23 +173,17 @@ namespace UnityEngine
         static List<Collider2D> inScene;
         static int seen = -1;
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        /// <summary>Host: colliders on these two layers neither push nor trigger each other.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore)
-            {
-                ignoredLayers.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
-            }
-            else
-            {
-                ignoredLayers.Remove((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
-            }
+            ignoredLayers.Add(Pair(layer1, layer2));
         }
 
-        internal static bool Ignored(Collider2D a, Collider2D b)
-        {
-            int x = a.gameObject.layer, y = b.gameObject.layer;
-            return ignoredLayers.Contains((Math.Min(x, y), Math.Max(x, y)));
-        }
+        static (int, int) Pair(int x, int y) => (Math.Min(x, y), Math.Max(x, y));
+
+        internal static bool Ignored(Collider2D a, Collider2D b) => ignoredLayers.Contains(Pair(a.gameObject.layer, b.gameObject.layer));
+
+        internal static bool InMask(int layerMask, Collider2D col) => (layerMask & (1 << col.gameObject.layer)) != 0;
 
         /// <summary>The colliders in the scene, kept until an object, component, parent or switch changes.</summary>
         internal static List<Collider2D> Colliders()
@@ -209,7 +203,7 @@ namespace UnityEngine
             List<RaycastHit2D> hits = new List<RaycastHit2D>();
             foreach (Collider2D col in Colliders())
             {
-                if ((layerMask & (1 << col.gameObject.layer)) != 0 && query.Overlaps(col.WorldBox()))
+                if (InMask(layerMask, col) && query.Overlaps(col.WorldBox()))
                 {
                     hits.Add(new RaycastHit2D { collider = col, point = origin });
                 }
@@ -229,7 +223,7 @@ namespace UnityEngine
             RaycastHit2D nearest = new RaycastHit2D { distance = distance };
             foreach (Collider2D col in Colliders())
             {
-                if ((layerMask & (1 << col.gameObject.layer)) == 0)
+                if (!InMask(layerMask, col))
                 {
                     continue;
                 }
@@ -237,7 +231,7 @@ namespace UnityEngine
                 float enter = 0, exit = distance;
                 if (Slab(origin.x, direction.x, box.center.x, box.half.x, ref enter, ref exit)
                     && Slab(origin.y, direction.y, box.center.y, box.half.y, ref enter, ref exit)
-                    && enter <= nearest.distance && (nearest.collider == null || enter < nearest.distance))
+                    && (nearest.collider == null || enter < nearest.distance))
                 {
                     nearest = new RaycastHit2D { collider = col, distance = enter, point = origin + direction * enter };
                 }
