@@ -40,10 +40,12 @@ namespace Tests
             Controller controller = hero.GetComponent<Controller>();
             SpriteRenderer art = hero.GetComponent<SpriteRenderer>();
             Run("1");
-            while (controller.currentHealth == 3)
+            int frames = 0;
+            for (; controller.currentHealth == 3 && frames < 100; frames++)
             {
                 Run("1");
             }
+            Assert.NotEqual(3, controller.currentHealth);
             Assert.Equal(new Vector2(3, 6), hero.GetComponent<Rigidbody2D>().velocity);
             Run("1 Horizontal=-1");
             Assert.True(hero.GetComponent<Rigidbody2D>().velocity.x > 0);
@@ -221,10 +223,12 @@ namespace Tests
             Crusher(0, 4);
             AIMain grub = Grub(0, 0.9f);
             ParticleSystem burst = grub.transform.GetComponentInChildren<ParticleSystem>();
-            while (grub != null)
+            int frames = 0;
+            for (; grub != null && frames < 400; frames++)
             {
                 Run("1");
             }
+            Assert.True(grub == null);
             Assert.Null(burst.transform.parent);
             Assert.True(burst.isPlaying);
             Run("148");

@@ -77,11 +77,13 @@ namespace Tests
             Run("1 Vertical=-1");
             Run("1 Fire3");
             float falling = 0;
-            while (hero.transform.position.y > 1.5f)
+            int frames = 0;
+            for (; hero.transform.position.y > 1.5f && frames < 100; frames++)
             {
                 falling = body.velocity.y;
                 Run("1 Fire3");
             }
+            Assert.True(hero.transform.position.y <= 1.5f);
             Assert.Equal((falling + Physics2D.gravity * Time.deltaTime) / 2, body.velocity.y, 3);
             Animator club = hero.GetComponentInChildren<Animator>();
             Assert.True(club.GetBool("Charge"));
@@ -111,16 +113,19 @@ namespace Tests
         public void ACrusherClosingTearsAWebAndOneOpeningDoesNot()
         {
             Run("1 Fire2");
-            while (crusher.velocity.y <= 0)
+            int frames = 0;
+            for (; crusher.velocity.y <= 0 && frames < 400; frames++)
             {
                 Run("1");
             }
+            Assert.True(crusher.velocity.y > 0);
             Run("10");
             Assert.Empty(Webs);
-            while (crusher.velocity.y >= 0)
+            for (frames = 0; crusher.velocity.y >= 0 && frames < 200; frames++)
             {
                 Run("1 Vertical=-1");
             }
+            Assert.True(crusher.velocity.y < 0);
             Run("1 Fire2");
             Run("150");
             Assert.True(crusher.transform.position.y < 0.5f);
