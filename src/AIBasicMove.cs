@@ -37,6 +37,7 @@ namespace Assets {
             // has an even chance.
             if (UnityEngine.Random.Range(0, 2) == 0) {
                  facingRight = false;
+                 transform.localScale = new Vector3(-1, 1, 1);
             } else {
                  facingRight = true;
             }

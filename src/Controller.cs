@@ -638,10 +638,9 @@ namespace Assets
                 }
             }
 
-            // A web needs a hit on both sides within 100 units and is refused only when both ends
-            // are already webbed. A raycast hit with a tag outside the list still passes here
-            // while leaving an older block in place.
-            if (leftHit && rightHit)
+            // A web needs a hit with a tag from the list on both sides within 100 units and is
+            // refused only when both ends are already webbed.
+            if (leftHit && rightHit && leftBlock == leftHit.collider.gameObject && rightBlock == rightHit.collider.gameObject)
             {
                 if (leftBlock.tag == "Webbed" || leftBlock.tag == "WebbedTrap")
                 {
@@ -1048,7 +1047,8 @@ namespace Assets
                 if (hitObj.tag == "Level" || hitObj.tag == "Webbed")
                 {
 
-                    hitObj.GetComponent<DirtBlockScript>().Damage(1);
+                    if (hitObj.TryGetComponent<DirtBlockScript>(out DirtBlockScript script))
+                        script.Damage(1);
                     canBreak = true;
                     break;
 

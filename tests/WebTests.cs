@@ -62,11 +62,19 @@ namespace Tests
         }
 
         [Fact]
-        public void NoWebWithNothingOnOneSide()
+        public void NoWebWithNothingOrACrusherOnOneSide()
         {
             hero.transform.position = new Vector3(5, 0.9f, 0);
             Run("1 Fire2");
             Assert.Empty(Webs);
+            hero.transform.position = new Vector3(-1.5f, 0.9f, 0);
+            Run("1");
+            Run("1 Fire2");
+            Run("5 Vertical=-1");
+            Put(Level.normalBlock, -3, 8);
+            hero.transform.position = new Vector3(-1.5f, 8, 0);
+            Run("1 Fire2");
+            Assert.Single(Webs);
         }
 
         [Fact]
