@@ -49,7 +49,7 @@ namespace Assets
         float stunCooler;
         float slowMod;
         GameObject lastStunObj;
-        float vince;
+        float invincibleCooler;
         Animator attackAnim;
         float attackCooler;
         bool chargeAttack;
@@ -242,14 +242,14 @@ namespace Assets
             }
 
             //Check if invincible
-            if (vince > 0)
+            if (invincibleCooler > 0)
             {
-                vince -= Time.deltaTime;
+                invincibleCooler -= Time.deltaTime;
                 rend.color = new Color(rend.color.r, rend.color.g, rend.color.b, 0.5f);
             }
             else
             {
-                vince = 0;
+                invincibleCooler = 0;
                 rend.color = new Color(rend.color.r, rend.color.g, rend.color.b, 1.0f);
             }
 
@@ -304,23 +304,19 @@ namespace Assets
         }
 
 
-        public void GetHit(int d, float f, float s, Vector2 l, GameObject ob)
+        public void GetHit(int damage, float force, float stunTime, Vector2 origin, GameObject hitObj)
         {
             // The same object cannot hit again until the stun ends and clears lastStunObj, and
             // nothing hits during invincibility.
-            if (lastStunObj != ob && vince == 0)
+            if (lastStunObj != hitObj && invincibleCooler == 0)
             {
-                lastStunObj = ob;
-                int damage = d;
-                float force = f;
+                lastStunObj = hitObj;
                 float sign = 0;
-                stunCooler = s;
+                stunCooler = stunTime;
                 currentHealth -= damage;
 
-                Vector2 origin = l;
-                // Only the x part is used, so the knockback sign depends on which side of the
-                // origin the player stands.
-                float dist = new Vector2(transform.position.x - origin.x, transform.position.y - origin.x).x;
+                // The knockback sign depends on which side of the origin the player stands.
+                float dist = transform.position.x - origin.x;
                 if (dist >= 0)
                 {
                     sign = force;
@@ -333,7 +329,7 @@ namespace Assets
                 // Knockback goes up by force and sideways by force times hitForceXMod, away from
                 // the hit origin.
                 rb2d.velocity = new Vector2(sign * hitForceXMod, force);
-                vince = invincibleTime;
+                invincibleCooler = invincibleTime;
                 attackAnim.SetBool("Charge", false);
                 chargeAttack = false;
                 charged = false;
@@ -409,25 +405,23 @@ namespace Assets
 
                     if (chargeTime > minChargeTime)
                     {
-                        // This local shadows the field; here it only means an upward aim, passed
-                        // as the up argument.
-                        bool stunned = false;
+                        bool up = false;
                         bool weak = false;
                         if (v > 0)
-                            stunned = true;
+                            up = true;
                         else
-                            stunned = false;
+                            up = false;
 
                         // A release before full charge but past minChargeTime gives the weak
                         // variant.
                         if (chargeTime >= chargeAttackTime)
                         {
-                            ChargeAttack(stunned, weak);
+                            ChargeAttack(up, weak);
                         }
                         else
                         {
                             weak = true;
-                            ChargeAttack(stunned, weak);
+                            ChargeAttack(up, weak);
                         }
                     }
                     else
@@ -711,10 +705,10 @@ namespace Assets
             Vector2 loc = new Vector2(transform.position.x, transform.position.y - colSize / 2);
             Vector2 size = new Vector2(colSize, colDepth);
             // A zero-distance cast acts as an overlap test of a thin box at the feet.
-            RaycastHit2D[] hit = Physics2D.BoxCastAll(loc, size, 0, Vector2.down, 0, groundMask);
-            foreach (RaycastHit2D h in hit)
+            RaycastHit2D[] hits = Physics2D.BoxCastAll(loc, size, 0, Vector2.down, 0, groundMask);
+            foreach (RaycastHit2D hit in hits)
             {
-                GameObject hitObj = h.collider.gameObject;
+                GameObject hitObj = hit.collider.gameObject;
                 if (hitObj.tag == "TopCrusher" || hitObj.tag == "BottomCrusher" || hitObj.tag == "Wall" || hitObj.tag == "Level" || hitObj.tag == "Webbed" || hitObj.tag == "Trap" || hitObj.tag == "WebbedTrap")
                 {
                     grounded = true;
@@ -750,9 +744,9 @@ namespace Assets
             Vector2 feet = new Vector2(transform.position.x, transform.position.y - colSize / 2);
             Vector2 size = new Vector2(colSize, colDepth);
             RaycastHit2D[] hitBelow = Physics2D.BoxCastAll(feet, size, 0, Vector2.down, 0, groundMask);
-            foreach (RaycastHit2D h in hitBelow)
+            foreach (RaycastHit2D hit in hitBelow)
             {
-                GameObject hitObj = h.collider.gameObject;
+                GameObject hitObj = hit.collider.gameObject;
                 if (hitObj.tag == "Top" && hitObj.GetComponent<Rigidbody2D>().velocity.y > 0)
                 {
                     topCrunch = true;
@@ -770,9 +764,9 @@ namespace Assets
             }
             Vector2 head = new Vector2(transform.position.x, transform.position.y + colSize / 2);
             RaycastHit2D[] hitAbove = Physics2D.BoxCastAll(head, size, 0, Vector2.up, 0, groundMask);
-            foreach (RaycastHit2D h in hitAbove)
+            foreach (RaycastHit2D hit in hitAbove)
             {
-                GameObject hitObj = h.collider.gameObject;
+                GameObject hitObj = hit.collider.gameObject;
                 if (hitObj.tag == "Top" && hitObj.GetComponent<Rigidbody2D>().velocity.y < 0)
                 {
                     topCrunch2 = true;
@@ -942,7 +936,7 @@ namespace Assets
         {
             bool canDig = false;
 
-            bool cant = false;
+            bool tryBreak = false;
             Vector2 pos = Vector2.zero;
             Vector2 posOffset = Vector2.zero;
             Vector2 posSize = Vector2.zero;
@@ -991,21 +985,21 @@ namespace Assets
                     pos = new Vector2(transform.position.x, transform.position.y - colSize / 2);
                     posSize = new Vector2(colSize, 0.1f);
                     posOffset = Vector2.down;
-                    cant = true;
+                    tryBreak = true;
                 }
                 if (h > 0 && Input.GetButtonDown("Fire3"))
                 {
                     pos = new Vector2(transform.position.x + colSize / 2, transform.position.y);
                     posSize = new Vector2(0.1f, colSize);
                     posOffset = Vector2.right;
-                    cant = true;
+                    tryBreak = true;
                 }
                 if (h < 0 && Input.GetButtonDown("Fire3"))
                 {
                     pos = new Vector2(transform.position.x - colSize / 2, transform.position.y);
                     posSize = new Vector2(0.1f, colSize);
                     posOffset = Vector2.left;
-                    cant = true;
+                    tryBreak = true;
                 }
             }
 
@@ -1016,11 +1010,11 @@ namespace Assets
                     pos = new Vector2(transform.position.x, transform.position.y + colSize / 2);
                     posSize = new Vector2(colSize, 0.1f);
                     posOffset = Vector2.up;
-                    cant = true;
+                    tryBreak = true;
                 }
             }
 
-            if (cant)
+            if (tryBreak)
             {
                 // Hitting dirt or a wall uses up the press: no swing and no charge.
                 if (BreakBlock(pos, posSize, posOffset))
@@ -1038,10 +1032,10 @@ namespace Assets
         bool BreakBlock(Vector2 loc, Vector2 size, Vector2 dir)
         {
             bool canBreak = false;
-            RaycastHit2D[] hit = Physics2D.BoxCastAll(loc, size, 0, dir, 0, groundMask);
-            foreach (RaycastHit2D h in hit)
+            RaycastHit2D[] hits = Physics2D.BoxCastAll(loc, size, 0, dir, 0, groundMask);
+            foreach (RaycastHit2D hit in hits)
             {
-                GameObject hitObj = h.collider.gameObject;
+                GameObject hitObj = hit.collider.gameObject;
                 // Only the first dirt or wall hit counts, so one press damages one block by one
                 // point.
                 if (hitObj.tag == "Level" || hitObj.tag == "Webbed")
