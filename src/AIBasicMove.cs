@@ -35,7 +35,7 @@ namespace Assets {
         void Start() {
             // Range(0, 2) is an int range with an exclusive upper bound, so each start direction
             // has an even chance.
-            if (UnityEngine.Random.Range(0, 2) == 0) {
+            if (Random.Range(0, 2) == 0) {
                  facingRight = false;
                  transform.localScale = new Vector3(-1, 1, 1);
             } else {

@@ -143,8 +143,7 @@ namespace Assets
         bool BigHitCheck(Vector2 loc)
         {
             // A 1x1 box with zero distance only tests overlap at loc on blockLayer.
-            RaycastHit2D hit = Physics2D.BoxCast(loc, new Vector2(1, 1), 0f, Vector2.zero, blockLayer);
-            return hit;
+            return Physics2D.BoxCast(loc, new Vector2(1, 1), 0f, Vector2.zero, blockLayer);
         }
 
         void GetChunk(List<GameObject> currentList)

@@ -25,11 +25,7 @@ namespace Assets
             {
                 GameObject part = other.gameObject;
                 DamageScript script = part.GetComponent<DamageScript>();
-                int hitDamage = script.damage;
-                float force = script.hitForce;
-                float stunTime = script.stunTime;
-                Vector2 hitLocation = part.transform.position;
-                mainScript.GetHit(hitDamage, force, stunTime, hitLocation, part);
+                mainScript.GetHit(script.damage, script.hitForce, script.stunTime, part.transform.position, part);
             }
         }
 
@@ -41,11 +37,7 @@ namespace Assets
             {
                 GameObject part = other.gameObject;
                 DamageScript script = part.GetComponent<DamageScript>();
-                int hitDamage = script.damage;
-                float force = script.hitForce;
-                float stunTime = script.stunTime;
-                Vector2 hitLocation = part.transform.position;
-                mainScript.GetHit(hitDamage, force, stunTime, hitLocation, part);
+                mainScript.GetHit(script.damage, script.hitForce, script.stunTime, part.transform.position, part);
             }
         }
     }

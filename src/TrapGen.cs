@@ -84,10 +84,8 @@ namespace Assets
             totalEnemies -= (totalEnemies / 2);
             // Example: 40 blocks give 10, so 5 soft or hard blocks and 3 cracked blocks per kind.
             int maxBlocks = (totalBlocks / 2) / 2;
-            int maxBlocks2 = maxBlocks / 2;
-            int maxBlocks3 = maxBlocks / 3;
-            totalSoftHardBlocks = maxBlocks2;
-            totalCrackedBlocks = maxBlocks3;
+            totalSoftHardBlocks = maxBlocks / 2;
+            totalCrackedBlocks = maxBlocks / 3;
         }
 
         void TrapRoll()
@@ -197,7 +195,7 @@ namespace Assets
                             (topCrusher.transform.position.y - objectSpawned.transform.position.y) / 2);
                         GameObject crusherParent = Instantiate(crusherParentObj, parentPos, Quaternion.identity);
                         crusherParent.transform.SetParent(this.transform);
-                        crusherParent.GetComponent<Assets.CrushParent>().Set(topCrusher, objectSpawned);
+                        crusherParent.GetComponent<CrushParent>().Set(topCrusher, objectSpawned);
                         // The partner marker is removed so later spawns cannot use it and the
                         // replace pass does not fill it with dirt.
                         blockList.Remove(canTrapScript.otherCrusher);
